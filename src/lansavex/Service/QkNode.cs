@@ -184,7 +184,7 @@ namespace lansavex.Service
             try
             {
                 api a = new api();
-                string response = a.rpc("{\"jsonrpc\":\"3.0\",\"method\":\"eth_getBlockByNumber\",\"params\":[\"0x0\",false],\"id\":50}");
+                string response = a.rpc("{\"jsonrpc\":\"2.0\",\"method\":\"eth_getBlockByNumber\",\"params\":[\"0x0\",false],\"id\":50}");
                 var json_data = (IDictionary<string, Object>)SimpleJson.SimpleJson.DeserializeObject(response);
                 var native_result = (string)json_data["result"].ToString();
                 var res = (IDictionary<string, Object>)SimpleJson.SimpleJson.DeserializeObject(native_result);
