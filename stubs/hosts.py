@@ -24,10 +24,11 @@ CERT, KEY = os.path.join(HERE, "hosts-cert.pem"), os.path.join(HERE, "hosts-key.
 def trust_cert():
     if not os.path.exists(CERT):
         subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650",
-                        "-keyout", KEY, "-out", CERT, "-subj", "/CN=download hosts stand-in",
+                        "-keyout", KEY, "-out", CERT, "-subj", "/CN=download hosts stand-in " + secrets.token_hex(4),
                         "-addext", "subjectAltName=DNS:%s,DNS:%s,DNS:%s" % (CONFIG, FILES, CDN)],
                        check=True, capture_output=True)
-    # the user store holds only the last list synced into it, so this cert goes in at every start
+    # the user store keeps only the last list synced into it, so this cert goes in at every start;
+    # its name is its own, since a store file is named by the subject's hash
     subprocess.run(["cert-sync", "--user", CERT], check=True, capture_output=True)
 
 
