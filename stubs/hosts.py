@@ -122,9 +122,10 @@ def main():
     parser.add_argument("--exe", help="file to serve as the client's new version")
     args = parser.parse_args()
     trust_cert()
-    exe_sha1 = fill(os.path.abspath(args.root), args.exe)
+    root = os.path.abspath(args.root)
+    exe_sha1 = fill(root, args.exe)
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
-    server.root = os.path.abspath(args.root)
+    server.root = root
     server.tls = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
     server.tls.load_cert_chain(CERT, KEY)
     print("hosts stand-in on 127.0.0.1:%d" % server.server_port, flush=True)

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using lansavex.Service;
-using lansavex.Util;
 using Xunit;
 
 namespace lansavex.Tests
