@@ -46,6 +46,13 @@ namespace lansavex.Tests
             Assert.Equal(node.file_hash_x64, Util.Util.HashFile("fullnode/qk_node.exe", "sha1"));
             Assert.Equal("an older node", File.ReadAllText("fullnode/qk_node.exe.old"));
 
+            // a legacy install's ipfs.exe gives way to a qkfile.exe just installed
+            File.WriteAllText("fullnode/ipfs.exe", "a legacy qkfile");
+            node.qkfile_url_x64 = config["qkfile_url_x64"].ToString();
+            node.qkfile_hash_x64 = config["qkfile_hash_x64"].ToString().ToUpper();
+            node.CheckExe();
+            Assert.Equal(node.qkfile_hash_x64, Util.Util.HashFile("fullnode/qkfile.exe", "sha1"));
+
             File.Delete("fullnode/qk_node.exe");
             node.file_hash_x64 = new string('0', 40);
             node.Update();
@@ -56,12 +63,15 @@ namespace lansavex.Tests
         public void AddQkfileChecksTheHash()
         {
             Directory.CreateDirectory("fullnode");
-            var node = new QkNode { qkfile_url_x64 = config["qkfile_url_x64"].ToString() };
-            node.AddQkfile();
+            var node = new QkNode { qkfile_url_x64 = "https://" + Files + "/none.zip" };
+            Assert.False(node.AddQkfile());
+
+            node.qkfile_url_x64 = config["qkfile_url_x64"].ToString();
+            Assert.False(node.AddQkfile());
             Assert.False(File.Exists("fullnode/qkfile.exe"));
 
             node.qkfile_hash_x64 = config["qkfile_hash_x64"].ToString().ToUpper();
-            node.AddQkfile();
+            Assert.True(node.AddQkfile());
             Assert.Equal(node.qkfile_hash_x64, Util.Util.HashFile("fullnode/qkfile.exe", "sha1"));
         }
 
@@ -71,6 +81,10 @@ namespace lansavex.Tests
             Directory.CreateDirectory("fullnode");
             Assert.True(new QkNode().AddRclond());
             Assert.StartsWith("MZ", File.ReadAllText("fullnode/rclone.exe"));
+
+            File.WriteAllText("fullnode/rclone.exe.old", "left by an earlier update");
+            Assert.True(new QkNode().AddRclond());
+            Assert.StartsWith("MZ", File.ReadAllText("fullnode/rclone.exe.old"));
         }
 
         [Fact]

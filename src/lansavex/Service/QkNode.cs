@@ -148,7 +148,7 @@ namespace lansavex.Service
             }
 
 
-            if (File.Exists("./fullnode/ipfs.exe"))
+            if (File.Exists("./fullnode/ipfs.exe") && !File.Exists("./fullnode/qkfile.exe"))
             {
                 File.Move("./fullnode/ipfs.exe", "./fullnode/qkfile.exe");
             }
@@ -307,6 +307,7 @@ namespace lansavex.Service
                             }
                         }
                     }
+                    File.Delete(zip_file);
 
 
 
@@ -334,41 +335,50 @@ namespace lansavex.Service
             update_rclone_ing = true;
 
             lansavex.Util.Logging.Log("开始更新rclone组件");
-            string zip_file = Path.GetTempPath() + Path.GetRandomFileName();
-            lansavex.Util.Util.DownloadFile(rclone_url, zip_file);
-            using (FileStream zipToOpen = new FileStream(zip_file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
-            using (ZipArchive archive = new ZipArchive(zipToOpen, ZipArchiveMode.Read))
+            try
             {
-                // 遍历ZIP中的所有文件
-                foreach (ZipArchiveEntry entry in archive.Entries)
+                string zip_file = Path.GetTempPath() + Path.GetRandomFileName();
+                lansavex.Util.Util.DownloadFile(rclone_url, zip_file);
+                using (FileStream zipToOpen = new FileStream(zip_file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (ZipArchive archive = new ZipArchive(zipToOpen, ZipArchiveMode.Read))
                 {
-                    if (entry.Name == "rclone.exe")
+                    // 遍历ZIP中的所有文件
+                    foreach (ZipArchiveEntry entry in archive.Entries)
                     {
-                        // 打开ZIP中的文件流
-                        using (Stream fileStreamInZip = entry.Open())
-                        using (Stream newfile = new FileStream("./fullnode/rclone.exe.new", FileMode.Create))
+                        if (entry.Name == "rclone.exe")
                         {
-                            int data = 0;
-                            while ((data = fileStreamInZip.ReadByte()) != -1)
+                            // 打开ZIP中的文件流
+                            using (Stream fileStreamInZip = entry.Open())
+                            using (Stream newfile = new FileStream("./fullnode/rclone.exe.new", FileMode.Create))
                             {
-                                newfile.WriteByte((byte)data);
-                            }
-                            newfile.Close();
-                            if (File.Exists("./fullnode/rclone.exe"))
-                            {
-                                File.Move("./fullnode/rclone.exe", "./fullnode/rclone.exe.old");
+                                int data = 0;
+                                while ((data = fileStreamInZip.ReadByte()) != -1)
+                                {
+                                    newfile.WriteByte((byte)data);
+                                }
+                                newfile.Close();
+                                if (File.Exists("./fullnode/rclone.exe"))
+                                {
+                                    File.Delete("./fullnode/rclone.exe.old");
+                                    File.Move("./fullnode/rclone.exe", "./fullnode/rclone.exe.old");
 
-                            }
-                            File.Move("./fullnode/rclone.exe.new", "./fullnode/rclone.exe");
-                            update_rclone_ing = false;
+                                }
+                                File.Move("./fullnode/rclone.exe.new", "./fullnode/rclone.exe");
+                                update_rclone_ing = false;
 
-                            lansavex.Util.Logging.Log("开始更新rclone组件");
+                                lansavex.Util.Logging.Log("开始更新rclone组件");
+                            }
+
+
+
                         }
-
-
-
                     }
                 }
+                File.Delete(zip_file);
+            }
+            finally
+            {
+                update_rclone_ing = false;
             }
             return true;
         }
@@ -383,54 +393,69 @@ namespace lansavex.Service
                 return false;
             }
             update_qkfile_ing = true;
+            bool updated = false;
 
             lansavex.Util.Logging.Log("开始更新qkfile组件");
-            string zip_file = Path.GetTempPath() + Path.GetRandomFileName();
-            lansavex.Util.Util.DownloadFile(qkfile_url_x64, zip_file);
-            using (FileStream zipToOpen = new FileStream(zip_file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
-            using (ZipArchive archive = new ZipArchive(zipToOpen, ZipArchiveMode.Read))
+            try
             {
-                // 遍历ZIP中的所有文件
-                foreach (ZipArchiveEntry entry in archive.Entries)
+                string zip_file = Path.GetTempPath() + Path.GetRandomFileName();
+                lansavex.Util.Util.DownloadFile(qkfile_url_x64, zip_file);
+                using (FileStream zipToOpen = new FileStream(zip_file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (ZipArchive archive = new ZipArchive(zipToOpen, ZipArchiveMode.Read))
                 {
-                    if (entry.Name == "qkfile.exe")
+                    // 遍历ZIP中的所有文件
+                    foreach (ZipArchiveEntry entry in archive.Entries)
                     {
-                        // 打开ZIP中的文件流
-                        using (Stream fileStreamInZip = entry.Open())
-                        using (Stream newfile = new FileStream("./fullnode/qkfile.exe.new", FileMode.Create))
+                        if (entry.Name == "qkfile.exe")
                         {
-                            int data = 0;
-                            while ((data = fileStreamInZip.ReadByte()) != -1)
+                            // 打开ZIP中的文件流
+                            using (Stream fileStreamInZip = entry.Open())
+                            using (Stream newfile = new FileStream("./fullnode/qkfile.exe.new", FileMode.Create))
                             {
-                                newfile.WriteByte((byte)data);
-                            }
-                            newfile.Close();
-                            string new_hash = lansavex.Util.Util.HashFile("./fullnode/qkfile.exe.new", "sha1");
-                            if (new_hash != qkfile_hash_x64)
-                            {
-                                lansavex.Util.Logging.Log("qkfile文件hash值不匹配,new_hash:" + new_hash + " qkfile_hash_x64:" + qkfile_hash_x64);
-                                File.Delete("./fullnode/qkfile.exe.new");
+                                int data = 0;
+                                while ((data = fileStreamInZip.ReadByte()) != -1)
+                                {
+                                    newfile.WriteByte((byte)data);
+                                }
+                                newfile.Close();
+                                string new_hash = lansavex.Util.Util.HashFile("./fullnode/qkfile.exe.new", "sha1");
+                                if (new_hash != qkfile_hash_x64)
+                                {
+                                    lansavex.Util.Logging.Log("qkfile文件hash值不匹配,new_hash:" + new_hash + " qkfile_hash_x64:" + qkfile_hash_x64);
+                                    File.Delete("./fullnode/qkfile.exe.new");
+                                    update_qkfile_ing = false;
+                                    continue;
+                                }
+                                if (File.Exists("./fullnode/qkfile.exe"))
+                                {
+                                    File.Delete("./fullnode/qkfile.exe.old");
+                                    File.Move("./fullnode/qkfile.exe", "./fullnode/qkfile.exe.old");
+
+                                }
+                                File.Move("./fullnode/qkfile.exe.new", "./fullnode/qkfile.exe");
                                 update_qkfile_ing = false;
-                                continue;
+                                updated = true;
+
+
+                                lansavex.Util.Logging.Log("开始更新qkfile组件");
                             }
-                            if (File.Exists("./fullnode/qkfile.exe"))
-                            {
-                                File.Move("./fullnode/qkfile.exe", "./fullnode/qkfile.exe.old");
-
-                            }
-                            File.Move("./fullnode/qkfile.exe.new", "./fullnode/qkfile.exe");
-                            update_qkfile_ing = false;
-
-
-                            lansavex.Util.Logging.Log("开始更新qkfile组件");
                         }
                     }
                 }
+                File.Delete(zip_file);
+            }
+            catch (Exception e)
+            {
+                lansavex.Util.Logging.Log(e);
+            }
+            finally
+            {
+                update_qkfile_ing = false;
             }
 
 
 
-            return true;
+            return updated;
         }
 
         public bool Add7z()
@@ -453,6 +478,7 @@ namespace lansavex.Service
                 {
 
                     File.Move("./7zr.exe.new", "./7zr.exe");
+                    update_7z_ing = false;
                     return true;
                 }
                 else
@@ -468,7 +494,7 @@ namespace lansavex.Service
 
 
 
-            return true;
+            return false;
         }
 
         public void UpdateStaticNode()
