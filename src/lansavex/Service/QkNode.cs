@@ -15,7 +15,7 @@ namespace lansavex.Service
         public string path = "./fullnode/";
         public string data_path = "qk_poa";
         public string genesis_block_hash = "0xbd034f687d3173c1ab178d81f06406d1fc32bbd9a7a0681d2dcb6d68d499737e";
-        public static bool update_croe_ing = false;
+        public static bool update_core_ing = false;
         public static bool update_qkfile_ing = false;
         public static bool update_rclone_ing = false;
         public static bool update_7z_ing = false;
@@ -242,13 +242,13 @@ namespace lansavex.Service
 
         public void Update()
         {
-            if (update_croe_ing)
+            if (update_core_ing)
             {
                 lansavex.Util.Logging.Log("核心已经在更新中了");
                 return;
             }
             lansavex.Util.Util.CloseProcess("qk_node");
-            update_croe_ing = true;
+            update_core_ing = true;
 
      
                 lansavex.Util.Logging.Log("开始更新核心组件:" + file_url_x64);
@@ -259,7 +259,7 @@ namespace lansavex.Service
                     if (!File.Exists(zip_file))
                     {
                         lansavex.Util.Logging.Log("核心下载失败");
-                        update_croe_ing = false;
+                        update_core_ing = false;
                         return;
                     }
 
@@ -296,7 +296,7 @@ namespace lansavex.Service
 
                                     }
                                     File.Move("./fullnode/qk_node.exe.new", "./fullnode/qk_node.exe");
-                                    update_croe_ing = false;
+                                    update_core_ing = false;
 
 
                                     lansavex.Util.Logging.Log("更新核心组件完成");
@@ -315,11 +315,11 @@ namespace lansavex.Service
                 catch (Exception e)
                 {
                     lansavex.Util.Logging.Log(e);
-                    update_croe_ing = false;
+                    update_core_ing = false;
                 }
                 finally
                 {
-                    update_croe_ing = false;
+                    update_core_ing = false;
                 }
       
 
