@@ -31,7 +31,7 @@ namespace lansavex
                     Console.WriteLine(node.RemoveMiner(args[1]));
                     break;
                 case "rclone":
-                    Console.WriteLine(node.AddRclond());
+                    Console.WriteLine(node.AddRclone());
                     break;
                 case "selfupdate":
                     AutoUpdate.UpdateMain(args[1], args[2]);

@@ -76,14 +76,14 @@ namespace lansavex.Tests
         }
 
         [Fact]
-        public void AddRclondInstallsRclone()
+        public void AddRcloneInstallsRclone()
         {
             Directory.CreateDirectory("fullnode");
-            Assert.True(new QkNode().AddRclond());
+            Assert.True(new QkNode().AddRclone());
             Assert.StartsWith("MZ", File.ReadAllText("fullnode/rclone.exe"));
 
             File.WriteAllText("fullnode/rclone.exe.old", "left by an earlier update");
-            Assert.True(new QkNode().AddRclond());
+            Assert.True(new QkNode().AddRclone());
             Assert.StartsWith("MZ", File.ReadAllText("fullnode/rclone.exe.old"));
         }
 

@@ -325,7 +325,7 @@ namespace lansavex.Service
 
         }
 
-        public bool AddRclond()
+        public bool AddRclone()
         {
             if (update_rclone_ing)
             {
