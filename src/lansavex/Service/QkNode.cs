@@ -186,7 +186,7 @@ namespace lansavex.Service
                 api a = new api();
                 string response = a.rpc("{\"jsonrpc\":\"2.0\",\"method\":\"eth_getBlockByNumber\",\"params\":[\"0x0\",false],\"id\":50}");
                 var json_data = (IDictionary<string, Object>)SimpleJson.SimpleJson.DeserializeObject(response);
-                var native_result = (string)json_data["result"].ToString();
+                var native_result = json_data["result"].ToString();
                 var res = (IDictionary<string, Object>)SimpleJson.SimpleJson.DeserializeObject(native_result);
                 if (res["hash"].ToString().Length == 66)
                 {
@@ -211,7 +211,7 @@ namespace lansavex.Service
                 api a = new api();
                 string response = a.rpc("{\"jsonrpc\":\"2.0\",\"method\":\"eth_syncing\",\"params\":[],\"id\":68}");
                 var json_data = (IDictionary<string, Object>)SimpleJson.SimpleJson.DeserializeObject(response);
-                var native_result = (string)json_data["result"].ToString();
+                var native_result = json_data["result"].ToString();
                 var res = (IDictionary<string, Object>)SimpleJson.SimpleJson.DeserializeObject(native_result);
                 return res;
             }
@@ -229,7 +229,7 @@ namespace lansavex.Service
                 api a = new api();
                 string response = a.rpc("{\"jsonrpc\":\"2.0\",\"method\":\"admin_nodeInfo\",\"params\":[],\"id\":122}");
                 var json_data = (IDictionary<string, Object>)SimpleJson.SimpleJson.DeserializeObject(response);
-                var native_result = (string)json_data["result"].ToString();
+                var native_result = json_data["result"].ToString();
                 var res = (IDictionary<string, Object>)SimpleJson.SimpleJson.DeserializeObject(native_result);
                 return res["enode"].ToString();
             }
